@@ -6,7 +6,9 @@ using Object = UnityEngine.Object;
 
 public class GameTests
 {
-    static Text ManagerText => ((MasterManager)Object.FindObjectOfType(typeof(MasterManager))).GetComponentInChildren<Text>();
+    static MasterManager Manager => (MasterManager)Object.FindObjectOfType(typeof(MasterManager));
+
+    static Text ManagerText => Manager.GetComponentInChildren<Text>();
 
     static KartController Shown => (KartController)Object.FindObjectOfType(typeof(KartController));
 
@@ -14,7 +16,7 @@ public class GameTests
     public void StartLoadsTheShowroomThenTheRaceOnReturnOnlyOnce()
     {
         World.Play(Scenes.First);
-        MasterManager manager = (MasterManager)Object.FindObjectOfType(typeof(MasterManager));
+        MasterManager manager = Manager;
         Assert.Equal("ChooseCar", Application.loadedLevelName);
 
         Host.Frame();
@@ -35,7 +37,7 @@ public class GameTests
     {
         World.Play(Scenes.First);
         Host.Frame();
-        MasterManager manager = (MasterManager)Object.FindObjectOfType(typeof(MasterManager));
+        MasterManager manager = Manager;
         KartController first = Shown;
         Assert.Equal(("choose your vehicle", "kart2", "Vehicles/kart2"), (ManagerText.text, first.name, manager.PlayerCarName));
 
