@@ -40,6 +40,7 @@ public class GameTests
         MasterManager manager = Manager;
         KartController first = Shown;
         Assert.Equal(("choose your vehicle", "kart2", "Vehicles/kart2"), (ManagerText.text, first.name, manager.PlayerCarName));
+        Assert.Equal(first.GetComponent<Rigidbody>().mass, first.GetComponentInChildren<WheelCollider>().brakeTorque);
 
         Host.PressKey(KeyCode.RightArrow);
         Host.Frame();
@@ -158,11 +159,18 @@ public class GameTests
         stalled.GetComponent<Rigidbody>().mass = 1e9f;
         Vector3 start = stalled.transform.position;
 
+        // On this loop the speed limit is 20 + 20 sin(pi / 8), about 27.7, halved by sharp steering.
         Vector3 toTarget = ai.Waypoints.GetAsVector3(ai.CurrentWaypointId) - ai.transform.position;
-        ai.transform.rotation = Quaternion.LookRotation(Quaternion.AngleAxis(-60f, Vector3.up) * toTarget, Vector3.up);
+        ai.transform.rotation = Quaternion.LookRotation(toTarget, Vector3.up);
+        ai.GetComponent<Rigidbody>().velocity = ai.transform.forward * 25f;
         Host.Frame();
-        Assert.True(ai.SteerAngle > 0f);
         Assert.Equal((50f, 0f), (ai.GasPedal, ai.BrakePedal));
+
+        ai.transform.rotation = Quaternion.LookRotation(Quaternion.AngleAxis(-60f, Vector3.up) * toTarget, Vector3.up);
+        ai.GetComponent<Rigidbody>().velocity = ai.transform.forward * 15f;
+        Host.Frame();
+        Assert.True(ai.SteerAngle > 0.25f);
+        Assert.Equal((0f, 0.1f), (ai.GasPedal, ai.BrakePedal));
 
         ai.transform.rotation = Quaternion.LookRotation(Quaternion.AngleAxis(60f, Vector3.up) * toTarget, Vector3.up);
         ai.GetComponent<Rigidbody>().velocity = ai.transform.forward * 60f;
@@ -173,6 +181,11 @@ public class GameTests
         while (Vector3.Distance(start, stalled.transform.position) < 1f && Time.time < 10f) { Host.Frame(); }
         Assert.InRange(Time.time, 5f, 5.1f);
         World.Near(World.Waypoint(stalled.CurrentWaypointId).position + new Vector3(0f, 3f, 0f), stalled.transform.position);
+
+        // Dropping onto the track moves it, which restarts the two second stall timer.
+        Vector3 reset = stalled.transform.position;
+        while (Vector3.Distance(reset, stalled.transform.position) < 10f && Time.time < 10f) { Host.Frame(); }
+        Assert.InRange(Time.time, 7.5f, 7.7f);
     }
 
     [Fact]
@@ -208,13 +221,13 @@ public class GameTests
         World.Frames(20);
         Assert.True(player.InWater);
         Assert.Equal(15000, GameObject.Find("Splash").GetComponent<ParticleSystem>().particleCount);
-        Assert.Equal(0.5f, body.drag);
+        Assert.Equal((0.5f, 10f), (body.drag, body.maxAngularVelocity));
         Assert.True(body.velocity.y > 0f);
 
         player.transform.position = new Vector3(200f, 9f, 0f);
         World.Frames(2);
         Assert.False(player.InWater);
-        Assert.Equal(0.01f, body.drag);
+        Assert.Equal((0.01f, 1000f), (body.drag, body.maxAngularVelocity));
     }
 
     [Fact]
@@ -242,8 +255,9 @@ public class GameTests
         KartController player = World.Player;
         Transform camera = Camera.main.transform;
         World.Frames(100);
-        Vector3 offset = camera.position - player.transform.position;
-        Assert.True(Vector3.Dot(offset, player.transform.forward) < 0f && offset.y > 0f);
+        // Settled 4 behind and 3 above the kart at rest, looking at a point 1 ahead of it.
+        World.Near(player.transform.position - player.transform.forward * 4f + new Vector3(0f, 3f, 0f), camera.position);
+        World.Near((player.transform.position + player.transform.forward - camera.position).normalized, camera.forward);
 
         Quaternion flip = Quaternion.AngleAxis(180f, player.transform.forward);
         player.transform.rotation = flip * player.transform.rotation;
@@ -254,6 +268,11 @@ public class GameTests
         Assert.Equal(waiting, camera.position);
 
         player.transform.rotation = flip * player.transform.rotation;
+        Rigidbody body = player.GetComponent<Rigidbody>();
+        body.angularVelocity = new Vector3(0f, 11f, 0f);
+        World.Frames(100);
+        Assert.Equal(waiting, camera.position);
+        body.angularVelocity = Vector3.zero;
         World.Frames(70);
         Assert.Equal(waiting, camera.position);
         World.Frames(10);

@@ -44,8 +44,8 @@ public class RulesTests
         WaypointController waypoints = World.Player.Waypoints;
         Vector3 third = World.Waypoint(3).position;
 
-        Assert.Equal(3, waypoints.GetClosestId(third + new Vector3(30f, 0f, 0f)));
-        Assert.Equal(0, waypoints.GetClosestId(new Vector3(0f, 10f, 0f)));
+        Assert.Equal(3, waypoints.GetClosestId(third + new Vector3(32f, 0f, 0f)));
+        Assert.Equal(0, waypoints.GetClosestId(World.Waypoint(2).position + new Vector3(0f, 0f, -34f)));
         Assert.Equal(4, waypoints.GetNextId(third + new Vector3(26f, 0f, 0f), 3));
         Assert.Equal(3, waypoints.GetNextId(third + new Vector3(28f, 0f, 0f), 3));
         Assert.Equal(0, waypoints.GetNextId(World.Waypoint(7).position, 7));
