@@ -159,22 +159,24 @@ public class GameTests
         stalled.GetComponent<Rigidbody>().mass = 1e9f;
         Vector3 start = stalled.transform.position;
 
-        // On this loop the speed limit is 20 + 20 sin(pi / 8), about 27.7, halved by sharp steering.
+        // Heads the kart the given degrees off its waypoint at the given speed for a frame.
         Vector3 toTarget = ai.Waypoints.GetAsVector3(ai.CurrentWaypointId) - ai.transform.position;
-        ai.transform.rotation = Quaternion.LookRotation(toTarget, Vector3.up);
-        ai.GetComponent<Rigidbody>().velocity = ai.transform.forward * 25f;
-        Host.Frame();
+        void Drive(float offTarget, float speed)
+        {
+            ai.transform.rotation = Quaternion.LookRotation(Quaternion.AngleAxis(offTarget, Vector3.up) * toTarget, Vector3.up);
+            ai.GetComponent<Rigidbody>().velocity = ai.transform.forward * speed;
+            Host.Frame();
+        }
+
+        // On this loop the speed limit is 20 + 20 sin(pi / 8), about 27.7, halved by sharp steering.
+        Drive(0f, 25f);
         Assert.Equal((50f, 0f), (ai.GasPedal, ai.BrakePedal));
 
-        ai.transform.rotation = Quaternion.LookRotation(Quaternion.AngleAxis(-60f, Vector3.up) * toTarget, Vector3.up);
-        ai.GetComponent<Rigidbody>().velocity = ai.transform.forward * 15f;
-        Host.Frame();
+        Drive(-60f, 15f);
         Assert.True(ai.SteerAngle > 0.25f);
         Assert.Equal((0f, 0.1f), (ai.GasPedal, ai.BrakePedal));
 
-        ai.transform.rotation = Quaternion.LookRotation(Quaternion.AngleAxis(60f, Vector3.up) * toTarget, Vector3.up);
-        ai.GetComponent<Rigidbody>().velocity = ai.transform.forward * 60f;
-        Host.Frame();
+        Drive(60f, 60f);
         Assert.True(ai.SteerAngle < 0f);
         Assert.Equal((0f, 0.1f), (ai.GasPedal, ai.BrakePedal));
 
