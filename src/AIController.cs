@@ -37,7 +37,7 @@ public class AIController : MonoBehaviour {
         float SpeedLimit = 20f + 20f * Mathf.Sin(CompareCurve);
 
         // Sharp steering halves the limit, e.g. 40 becomes 20, so the kart slows into turns.
-        if (Steer > 0.25f)
+        if (Mathf.Abs(Steer) > 0.25f)
         {
             SpeedLimit /= 2f;
         }

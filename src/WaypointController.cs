@@ -92,9 +92,9 @@ public class WaypointController : MonoBehaviour {
 
         //raycast point to tell the program where the curve of the track is
         RaycastHit carHit;
-        // Casts 1000 units above and below the waypoint to find the ground normal under it, used
-        // as the up direction.
-        Physics.Linecast(cur.position - new Vector3(0, 1000.0f, 0), cur.position + new Vector3(0, 1000.0f, 0), out carHit);
+        // Casts from 1000 units above the waypoint down to 1000 below it to find the ground normal
+        // under it, used as the up direction.
+        Physics.Linecast(cur.position + new Vector3(0, 1000.0f, 0), cur.position - new Vector3(0, 1000.0f, 0), out carHit);
 
         //make a direction between point X and point Y
         Vector3 difference = to.position - cur.position;
@@ -141,8 +141,8 @@ public class WaypointController : MonoBehaviour {
             Vector3 p3 = waypoints.transform.GetChild(iteratorThree).position;
             p3.y = 0;
 
-            //The difference between the angle of two vectors is the difference between the angles of each vector
-            curve = curve + (Mathf.Atan2(p2.z - p1.z, p2.x - p1.x) - Mathf.Atan2(p3.z - p1.z, p3.x - p1.x));
+            //The difference between the angle of two vectors is the difference between the angles of each vector, wrapped into -pi..pi
+            curve = curve + (Mathf.Repeat(Mathf.Atan2(p2.z - p1.z, p2.x - p1.x) - Mathf.Atan2(p3.z - p1.z, p3.x - p1.x) + Mathf.PI, 2 * Mathf.PI) - Mathf.PI);
 
             iteratorOne = (int)Mathf.Repeat(iteratorOne + 2, childs);
             iteratorTwo = (int)Mathf.Repeat(iteratorTwo + 2, childs);

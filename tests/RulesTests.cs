@@ -54,10 +54,15 @@ public class RulesTests
         Assert.Same(World.Waypoint(7), pose);
         World.Near((World.Waypoint(0).position - pose.position).normalized, pose.forward);
         World.Near(Vector3.up, pose.up);
+        // Climbing to the next waypoint, the pose stands on the ground under it, so it does not roll.
+        World.Waypoint(0).position += new Vector3(0f, 20f, 0f);
+        Assert.Equal(0f, waypoints.GetPositionAndNormal(7).right.y, 4);
 
         // The loop turns right (clockwise seen from above) by an eighth of a turn at each waypoint;
         // with waypoint 2 moved out, the second triple from 6 is (0, 1, 2), two points on.
         Assert.Equal(MathF.PI / 8f, waypoints.GetCurve(6, 1), 4);
+        // From 1 the loop heads west, where the headings pass from pi to -pi.
+        Assert.Equal(MathF.PI / 8f, waypoints.GetCurve(1, 1), 4);
         World.Waypoint(2).position += new Vector3(0f, 0f, -20f);
         Assert.Equal(waypoints.GetCurve(6, 1) + waypoints.GetCurve(0, 1), waypoints.GetCurve(6, 2), 4);
         Assert.Equal(third, waypoints.GetAsVector3(3));

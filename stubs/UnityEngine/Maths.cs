@@ -87,8 +87,12 @@ namespace UnityEngine
             if (look.sqrMagnitude == 0f) { return identity; }
 
             Vector3 side = Vector3.Cross(upwards, look);
-            if (side.sqrMagnitude < 1e-10f) { side = Vector3.Cross(Vector3.up, look); }
-            if (side.sqrMagnitude < 1e-10f) { side = Vector3.right; }
+            if (side.sqrMagnitude < 1e-10f)
+            {
+                // As Unity's: with upwards zero or along forward, the shortest turn from +z onto forward.
+                if (look.z < -0.99999f) { return new Quaternion(0f, 1f, 0f, 0f); }
+                return AngleAxis(MathF.Acos(Mathf.Clamp(look.z, -1f, 1f)) * Mathf.Rad2Deg, Vector3.Cross(Vector3.forward, look));
+            }
             side = side.normalized;
             Vector3 top = Vector3.Cross(look, side);
 
@@ -117,6 +121,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
 

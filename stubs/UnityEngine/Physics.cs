@@ -116,12 +116,13 @@ namespace UnityEngine
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-        // Hits the active terrain where the segment crosses its height over its area.
+        // Hits the active terrain where the segment crosses its height from above, over its area. As
+        // Unity's, a segment that starts under the terrain starts inside its collider and misses it.
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
         {
             hitInfo = default;
             Terrain terrain = Terrain.activeTerrain;
-            if (!terrain || start.y == end.y) { return false; }
+            if (!terrain || start.y <= end.y) { return false; }
 
             float along = (start.y - terrain.transform.position.y) / (start.y - end.y);
             Vector3 point = start + (end - start) * along;
