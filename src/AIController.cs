@@ -26,7 +26,7 @@ public class AIController : MonoBehaviour {
 
     public void Process()
     {
-        float Steer = SetSteering();
+        float Steer = GetSteering();
 
         KartController.SteerAngle = Steer;
 
@@ -73,26 +73,21 @@ public class AIController : MonoBehaviour {
         }
     }
 
-    public float SetSteering()
+    public float GetSteering()
     {
-        Vector3 TargetPosition = Vector3.zero;
-
-        TargetPosition = KartController.Waypoints.GetAsVector3(KartController.CurrentWaypointId);
+        Vector3 TargetPosition = KartController.Waypoints.GetAsVector3(KartController.CurrentWaypointId);
 
         Vector3 VehiclePosition = KartRB.transform.position;
-        Vector3 Destination = TargetPosition;
-        Vector3 VehicleVelocity = KartRB.transform.forward;
+        Vector3 VehicleForward = KartRB.transform.forward;
 
         // Both angles are measured in the XZ plane, so height differences never affect steering.
-        float TargetAngle = Mathf.Atan2(VehiclePosition.z - Destination.z, VehiclePosition.x - Destination.x);
+        float TargetAngle = Mathf.Atan2(VehiclePosition.z - TargetPosition.z, VehiclePosition.x - TargetPosition.x);
 
-        float CurrentAngle = Mathf.Atan2(VehiclePosition.z - (VehiclePosition.z + VehicleVelocity.z), VehiclePosition.x - (VehiclePosition.x + VehicleVelocity.x));
+        float CurrentAngle = Mathf.Atan2(VehiclePosition.z - (VehiclePosition.z + VehicleForward.z), VehiclePosition.x - (VehiclePosition.x + VehicleForward.x));
 
         // Sin of the angle difference gives a signed steer value in -1..1 that wraps correctly
         // across the ±pi seam.
-        float angle = Mathf.Sin(CurrentAngle - TargetAngle);
-
-        return angle;
+        return Mathf.Sin(CurrentAngle - TargetAngle);
     }
 
 }
