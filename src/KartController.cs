@@ -78,8 +78,8 @@ public class KartController : MonoBehaviour {
         }
 
         //Reset Velocity
-        KartRB.velocity = new Vector3(0f, 0f, 0f);
-        KartRB.angularVelocity = new Vector3(0f, 0f, 0f);
+        KartRB.velocity = Vector3.zero;
+        KartRB.angularVelocity = Vector3.zero;
         // Restored here because being in water lowers it to 10.
         KartRB.maxAngularVelocity = 1000f;
 
@@ -89,7 +89,7 @@ public class KartController : MonoBehaviour {
             WheelColliders[i].motorTorque = 0f;
             Rigidbody AttachedRB = WheelColliders[i].attachedRigidbody;
             AttachedRB.maxAngularVelocity = 1000f;
-            AttachedRB.angularVelocity = new Vector3(0f, 0f, 0f);
+            AttachedRB.angularVelocity = Vector3.zero;
         }
 
         //Reset Controls
@@ -193,9 +193,9 @@ public class KartController : MonoBehaviour {
 
                 // Tilt on the phone's x axis doubled becomes steering; throttle and brake come
                 // from the on-screen pedals.
-                float Acceleration = Input.acceleration.x * 2f;
+                float Steer = Input.acceleration.x * 2f;
 
-                SetTiresSteerTorque( GasPedal, BrakePedal, Acceleration ); 
+                SetTiresSteerTorque( GasPedal, BrakePedal, Steer ); 
             }
             //Non-Mobile Inputs
             else
@@ -313,7 +313,7 @@ public class KartController : MonoBehaviour {
         float QuickConv = Transmission.GearRatio[Transmission.Gear] * Transmission.DifferentialRatio * 9.549296f;
 
         float Rpms;
-        float LocalTorque = 0f;
+        float TotalEngineRpms = 0f;
 
         //Braking forces reduced, for highway speeds
         float BrakeTorqueAmount = Brake * 1500f;
@@ -392,11 +392,11 @@ public class KartController : MonoBehaviour {
             //Apply forces to wheels
             WheelColliders[i].motorTorque = WheelTorque * Nitro;
 
-            LocalTorque += EngineRpms;
+            TotalEngineRpms += EngineRpms;
         }
 
         // Averages over two driven wheels, so it assumes four wheels in total.
-        EngineRpms = LocalTorque / 2f;
+        EngineRpms = TotalEngineRpms / 2f;
     }
 
     void BreakTire(int Index)
