@@ -58,15 +58,15 @@ public class WaypointController : MonoBehaviour {
         GameObject parent = Terrain.activeTerrain.gameObject;
         Transform waypoints = parent.transform.GetChild(0);
 
-        Transform closest = waypoints.transform.GetChild(CurId);
+        Transform current = waypoints.transform.GetChild(CurId);
 
-        float test = Vector3.Distance(closest.position, CurPos);
+        float distance = Vector3.Distance(current.position, CurPos);
 
         int nextId = CurId;
 
         // Within 27 units of the current waypoint the kart moves on to the next, wrapping from the
         // last back to 0.
-        if (test < 27.0f)
+        if (distance < 27.0f)
         {
             nextId++;
             nextId = (int)Mathf.Repeat(nextId, waypoints.transform.childCount);
@@ -105,10 +105,9 @@ public class WaypointController : MonoBehaviour {
 
         // This is the waypoint's own transform, so setting its rotation changes the waypoint in
         // the scene.
-        Transform directionAndRotation = cur;
-        directionAndRotation.rotation = rotation;
+        cur.rotation = rotation;
 
-        return directionAndRotation;
+        return cur;
     }
 
     /// <summary>
@@ -161,8 +160,8 @@ public class WaypointController : MonoBehaviour {
 
         // Unlike the other lookups this index is not wrapped, so it must be within the child
         // count.
-        Transform z = waypoints.transform.GetChild(id);
+        Transform waypoint = waypoints.transform.GetChild(id);
 
-        return z.position;
+        return waypoint.position;
     }
 }
