@@ -21,7 +21,7 @@ public class CameraController : MonoBehaviour {
 
     private float WaitTime;
 
-    private float Chase;
+    private float ChaseSpeed;
 
 	// Use this for initialization
 	void Start () {
@@ -39,13 +39,13 @@ public class CameraController : MonoBehaviour {
         {
             // Smooths kart speed with 1/500 of the gap per physics step, so the look point drifts
             // ahead slowly.
-            Chase += (PlayerCarRB.velocity.magnitude - Chase) / 500f;
+            ChaseSpeed += (PlayerCarRB.velocity.magnitude - ChaseSpeed) / 500f;
 
-            if (Chase < 1f) { Chase = 1f; }
+            if (ChaseSpeed < 1f) { ChaseSpeed = 1f; }
 
-            Vector3 XZBackOfPlayerCar = -PlayerCarRB.transform.forward;
+            Vector3 BackOfPlayerCar = -PlayerCarRB.transform.forward;
 
-            Vector3 TargetPosition = PlayerCarRB.transform.position + XZBackOfPlayerCar * 4f;
+            Vector3 TargetPosition = PlayerCarRB.transform.position + BackOfPlayerCar * 4f;
             TargetPosition.y += 3f;
 
             switch (ViewMode)
@@ -65,7 +65,7 @@ public class CameraController : MonoBehaviour {
 
                     // The look target moves ahead of the kart by the smoothed speed, at least 1
                     // unit.
-                    LookVec = PlayerCarRB.transform.position - XZBackOfPlayerCar * Chase;
+                    LookVec = PlayerCarRB.transform.position - BackOfPlayerCar * ChaseSpeed;
 
                     transform.LookAt(LookVec);
 
