@@ -1,11 +1,11 @@
 using UnityEngine;
 
+/// <summary>
+/// Creates its audio sources only while the main camera is within RolloffDistance, and destroys
+/// them when it moves out.
+/// </summary>
 public class KartAudio : MonoBehaviour
 {
-	/// <summary>
-	/// Creates its audio sources only while the main camera is within RolloffDistance, and destroys
-	/// them when it moves out.
-	/// </summary>
 	[SerializeField] public AudioClip EngineClip;
     [SerializeField] public AudioClip ScreechClip;
     [SerializeField] public AudioClip CrashClip;
