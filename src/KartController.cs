@@ -179,13 +179,6 @@ public class KartController : MonoBehaviour {
                 CurrentWaypointId = Waypoints.GetNextId(transform.position, CurrentWaypointId);
             }
 
-            float CompareCurve = 0f;
-
-            if (Waypoints)
-            {
-                CompareCurve = Waypoints.GetCurve(CurrentWaypointId + 1, 1);
-            }
-
             //Mobile Inputs
             if (PlayerPlatform == RuntimePlatform.Android)
             {
