@@ -30,11 +30,11 @@ public class AIController : MonoBehaviour {
 
         KartController.SteerAngle = Steer;
 
-        float CompareCurve = KartController.Waypoints.GetCurve(KartController.CurrentWaypointId + 1, 1);
+        float UpcomingCurve = KartController.Waypoints.GetCurve(KartController.CurrentWaypointId + 1, 1);
 
         // Sin of the upcoming curve maps the limit into 0..40, then the floor below keeps it at
         // least 10.
-        float SpeedLimit = 20f + 20f * Mathf.Sin(CompareCurve);
+        float SpeedLimit = 20f + 20f * Mathf.Sin(UpcomingCurve);
 
         // Sharp steering halves the limit, e.g. 40 becomes 20, so the kart slows into turns.
         if (Mathf.Abs(Steer) > 0.25f)
